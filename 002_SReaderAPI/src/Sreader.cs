@@ -884,10 +884,10 @@ namespace SReaderAPI
                     fre = 0x80;
                     break;
                 case 9:
-                    fre = 0x80;
+                    fre = 0xC0;
                     break;
                 case 10:
-                    fre = 0xC0;
+                    fre = 0x80;
                     break;
                 default:
                     break;
@@ -925,10 +925,10 @@ namespace SReaderAPI
                     fre = 0x40;
                     break;
                 case 9:
-                    fre = 0x80;
+                    fre = 0;
                     break;
                 case 10:
-                    fre = 0x0;
+                    fre = 0x80;
                     break;
                 default:
                     break;
