@@ -1991,10 +1991,7 @@ namespace SReaderAPI
 				Thread.Sleep(800);
 				this.isReal = false;
 				alarm_thread.Abort();
-				while (alarm_thread.ThreadState != ThreadState.Aborted)
-				{
-					Thread.Sleep(100);
-				}
+				alarm_thread.Join();
 				alarm_thread = null;
 			}
 		}
