@@ -91,6 +91,16 @@ namespace AlarmWPF
             return str;
         }
 
+        private void btnRefreshCOM_Click(object sender, RoutedEventArgs e)
+        {
+            List<string> list = GetComPortNames();
+            cbCom.ItemsSource = list;
+            if (list.Count > 0)
+            {
+                cbCom.Text = list[0];
+            }
+        }
+
         /// <summary>
         /// Shows or enables the antenna controls according to the reader type. 'type' comes from
         /// btnGetParam_Click, so that must run first. The parameter is not read.
@@ -350,6 +360,7 @@ namespace AlarmWPF
             try
             {
                 reader = SReaderAPI.SReader.Create(url);
+                reader.TagRead += new EventHandler<TagReadDataEventArgs>((object sender1, TagReadDataEventArgs e1) => { TagRead(sender1, e1); });
                 reader.SetRate(baud);
                 reader.Connect();
                 btnConnect.IsEnabled = false;
@@ -366,6 +377,7 @@ namespace AlarmWPF
                 // parameters.
                 btnGetParam_Click(this, null);
                 initReaderParamControl(false);
+                initReader();
                 // While alarm mode is on, the antenna, per-antenna power and read power groups
                 // stay disabled.
                 if (geCurrentAlarmStatus() == 1)
@@ -960,7 +972,6 @@ namespace AlarmWPF
                 if (btnRead.Content.Equals("读取"))
                 {
                     
-                    reader.TagRead += new EventHandler<TagReadDataEventArgs>((object sender1, TagReadDataEventArgs e1) => { TagRead(sender1, e1); });
                     reader.AlarmDataReceiveStart(0);
                     btnRead.Content = "停止";
                     // Settings, disconnect and load/save are locked while tags are being received.
