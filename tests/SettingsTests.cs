@@ -14,6 +14,9 @@ namespace AlarmGate.Tests
             ReaderInfo info = reader.GetReaderInfo();
             Assert.Equal(32, info.Type);
             Assert.Equal(0x0F, info.Ant);
+            Assert.Equal(info.VersionH + "." + info.VersionL, reader.getVersion().Substring(0, 3));
+            Assert.Equal(2, reader.GetCacheTagNum());
+            Assert.Equal(8, reader.GetSerialNO().Length);
         }
 
         [Fact]
