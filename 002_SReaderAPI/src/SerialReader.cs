@@ -1573,7 +1573,7 @@ namespace SReaderAPI
 				}
 				byte[] alarmData = new byte[alarmLen];
 				m.getbytes(alarmData,alarmLen);
-				Console.WriteLine("data:"+alarmData[0]);
+				Console.WriteLine("data:"+ByteFormat.ToHex(alarmData));
 				if(isUser==1)
 				{
 					data.IsUser=true;
@@ -2037,6 +2037,7 @@ namespace SReaderAPI
 			{
 				this.isReal = false;
 				Thread.Sleep(200);
+				real_thread.Join();
 				real_thread = null;
 			}
 		}
@@ -2084,7 +2085,7 @@ namespace SReaderAPI
 				m.setu8(readData.len);
 				m.setu32(0);//AccessPassword
 				m.setu8((int)filter.bank);
-				m.setu8(filter.maskAdr);
+				m.setu16(filter.maskAdr);
 				m.setu8(filter.maskLen);
 				m.setbytes(filter.maskData);
 
@@ -2407,7 +2408,11 @@ namespace SReaderAPI
 			m.setu8(time);
 			m.setu8(0);
 			m.setu8(0);
-			transportTCP.SendBytes(m.data.Length, m.data, 0);
+			m.data[0] = (byte)(m.writeIndex + 1);
+			int crc = calcCrc(m.data, m.writeIndex);
+			m.setu8(crc & 0xFF);
+			m.setu8((crc >> 8) & 0xFF);
+			transportTCP.SendBytes(m.writeIndex, m.data, 0);
 	
 			if(this.gpio_thread==null)
 			{
@@ -2522,6 +2527,7 @@ namespace SReaderAPI
 			uint CrcValue = 0;
 			
 
+			using (_stream)
 			while (size> 0)
 			{
 				const int BufferSize =240;
