@@ -623,7 +623,7 @@ namespace AlarmWPF
                     else
                         rbEpc.IsChecked = true;
                     tbAlarmAddr.Text = alarm.AlarmAddr + "";
-                    Console.WriteLine((int)alarm.ALarmData[0]);
+                    Console.WriteLine(ByteFormat.ToHex(alarm.ALarmData));
                     string hex = ByteFormat.ToHex(alarm.ALarmData, "", "");
                     tbAlarmData.Text = hex.Substring(0, alarm.AlarmLen);
 
@@ -638,16 +638,16 @@ namespace AlarmWPF
         }
         private void btnTimeSet_Click(object sender, RoutedEventArgs e)
         {
-            int time = Convert.ToInt32(tbTime.Text);
-            // The reader takes an alarm time from 1 to 255. Values outside that range are rejected
-            // before anything is sent.
-            if (time > 255 || time < 1)
-            {
-                MessageBox.Show("时间值超出范围", "SReader", MessageBoxButton.OK, MessageBoxImage.Error);
-                return;
-            }
             try
             {
+                int time = Convert.ToInt32(tbTime.Text);
+                // The reader takes an alarm time from 1 to 255. Values outside that range are rejected
+                // before anything is sent.
+                if (time > 255 || time < 1)
+                {
+                    MessageBox.Show("时间值超出范围", "SReader", MessageBoxButton.OK, MessageBoxImage.Error);
+                    return;
+                }
                 reader.SetAlarmTime(time);
                 MessageBox.Show("时间设置成功", "SReader", MessageBoxButton.OK, MessageBoxImage.Information);
             }
@@ -993,8 +993,9 @@ namespace AlarmWPF
 
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                MessageBox.Show(ex.Message, "SReader", MessageBoxButton.OK, MessageBoxImage.Error);
             }
             
         }
@@ -1259,7 +1260,6 @@ namespace AlarmWPF
                 if (sfd.ShowDialog().Value)
                 {
                     path = sfd.FileName;
-                    System.IO.TextWriter tw = new System.IO.StreamWriter(path);
 
                     load writejson = new load();
                     writejson.Ip = tbNewIP.Text;
@@ -1297,6 +1297,7 @@ namespace AlarmWPF
                     // two must stay in step.
                     string jsonstring = JsonConvert.SerializeObject(writejson);
                     // 输出转换的结果
+                    System.IO.TextWriter tw = new System.IO.StreamWriter(path);
                     tw.Write(jsonstring);
                     tw.Close();
                     MessageBox.Show("保存成功", "SReader", MessageBoxButton.OK, MessageBoxImage.Information);
