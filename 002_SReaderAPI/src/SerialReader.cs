@@ -2037,7 +2037,6 @@ namespace SReaderAPI
 			{
 				this.isReal = false;
 				Thread.Sleep(200);
-				real_thread.Join();
 				real_thread = null;
 			}
 		}
