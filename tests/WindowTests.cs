@@ -12,9 +12,9 @@ namespace AlarmGate.Tests
         public void StartupWindowMarkupIsWhereAppXamlPoints()
         {
             DirectoryInfo root = new DirectoryInfo(System.AppDomain.CurrentDomain.BaseDirectory);
-            while (!Directory.Exists(Path.Combine(root.FullName, "001_AlarmWPF")))
+            while (!Directory.Exists(Path.Combine(root.FullName, "AlarmWPF")))
                 root = root.Parent;
-            string startup = (string)XDocument.Load(Path.Combine(root.FullName, "001_AlarmWPF", "src", "App.xaml")).Root.Attribute("StartupUri");
+            string startup = (string)XDocument.Load(Path.Combine(root.FullName, "AlarmWPF", "App.xaml")).Root.Attribute("StartupUri");
             string baml = Path.ChangeExtension(startup, ".baml").ToLowerInvariant();
 
             using (Stream stream = typeof(AlarmWPF.Tag).Assembly.GetManifestResourceStream("AlarmWPF.g.resources"))
