@@ -294,10 +294,4 @@ namespace AlarmWPF
             }
         }
     }
-    /// <summary>
-    /// App.xaml 的交互逻辑
-    /// </summary>
-    public partial class App : Application
-    {
-    }
 }
