@@ -343,9 +343,9 @@ namespace AlarmWPF
                 // Takes the text inside each pair of parentheses, and the last match wins. "USB
                 // Serial Port (COM3)" gives "COM3".
                 MatchCollection matches = Regex.Matches(com, @"(?<=\().+?(?=\))");
-                foreach (Match arry in matches)
+                foreach (Match match in matches)
                 {
-                    com = arry.ToString();
+                    com = match.ToString();
                 }
                 Console.WriteLine("com:"+com);
                 url = "sld:///" + com;

@@ -1908,7 +1908,7 @@ namespace SReaderAPI
 		private void alarmStart()
 		{
 			Console.WriteLine("RealStart");
-			int poolSize = 300;
+			int receiveTimeout = 300;
 			
 			TagData t=null;
 			while (isReal == true)
@@ -1916,7 +1916,7 @@ namespace SReaderAPI
 				try
 				{
 					Message m = new Message();
-					ReceiveMessage(poolSize, m);
+					ReceiveMessage(receiveTimeout, m);
 					int status = m.getu8at(3);
 					if(isUser==1)
 					{
@@ -1998,13 +1998,13 @@ namespace SReaderAPI
 		private void RealStart()
 		{
 			Console.WriteLine("RealStart");
-			int poolSize = 1000;
+			int receiveTimeout = 1000;
 			while (isReal == true)
 			{
 				try
 				{
 					Message m = new Message();
-					ReceiveMessage(poolSize, m);
+					ReceiveMessage(receiveTimeout, m);
 					if (m.getu8at(2) == 0xd5)
 					{
 						break;
@@ -2379,14 +2379,14 @@ namespace SReaderAPI
 
 			SendTimeout(timeout, m);
 			m.readIndex = 4;
-			int RfPower = m.getu8();
-			int Dmax = m.getu8();
-			int Crcl = m.getu8();
-			byte[] epc = new byte[Crcl];
-			m.getbytes(epc, Crcl);
-			int Rssil = m.getu8();
+			int ant = m.getu8();
+			int num = m.getu8();
+			int len = m.getu8();
+			byte[] epc = new byte[len];
+			m.getbytes(epc, len);
+			int rssi = m.getu8();
 			
-			return new TagData(RfPower, Dmax, Crcl, Rssil, epc);
+			return new TagData(ant, num, len, rssi, epc);
 		}
 
 		public override void SetGPO(int id, int high, int time)
