@@ -308,7 +308,7 @@ namespace AlarmWPF
                     rbEpc.IsChecked = true;
 
                 tbAlarmAddr.Text = alarm.AlarmAddr+"";
-                Console.WriteLine((int)alarm.ALarmData[0]);
+                Console.WriteLine(alarm.ALarmData[0]);
                 string hex = ByteFormat.ToHex(alarm.ALarmData, "", "");
                 // AlarmLen also counts hex digits, matching the length sent by
                 // btnAlarmDataSet_Click.

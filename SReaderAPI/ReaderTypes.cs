@@ -494,7 +494,7 @@ namespace SReaderAPI
             byte cur_region = 0x00;
             if (0x00 == (maxFre & 0xC0))
             {
-                switch ((byte)(minFre & 0xC0))
+                switch (minFre & 0xC0)
                 {
                     case 0x40:
                         cur_region = 1;
@@ -513,7 +513,7 @@ namespace SReaderAPI
             {
                 if (0x40 == (maxFre & 0xC0))
                 {
-                    switch ((byte)(minFre & 0xC0))
+                    switch (minFre & 0xC0)
                     {
                         case 0x00:
                             cur_region = 4;
@@ -534,7 +534,7 @@ namespace SReaderAPI
                     // MinFre 0x00.
                     if (0x80 == (maxFre & 0xC0))
                     {
-                        switch ((byte)(minFre & 0xC0))
+                        switch (minFre & 0xC0)
                         {
                             case 0x00:
                                 cur_region = 7;
@@ -553,7 +553,7 @@ namespace SReaderAPI
                     {
                         if (0xC0 == (maxFre & 0xC0))
                         {
-                            switch ((byte)(minFre & 0xC0))
+                            switch (minFre & 0xC0)
                             {
                                 case 0x00:
                                     cur_region = 9;
@@ -577,7 +577,7 @@ namespace SReaderAPI
             string cur_region = null;
             if (0x00 == (maxFre & 0xC0))
             {
-                switch ((byte)(minFre & 0xC0))
+                switch (minFre & 0xC0)
                 {
                     case 0x40:
                         cur_region = "China 2";
@@ -596,7 +596,7 @@ namespace SReaderAPI
             {
                 if (0x40 == (maxFre & 0xC0))
                 {
-                    switch ((byte)(minFre & 0xC0))
+                    switch (minFre & 0xC0)
                     {
                         case 0x00:
                             cur_region = "EU";
@@ -615,7 +615,7 @@ namespace SReaderAPI
                 {
                     if (0x80 == (maxFre & 0xC0))
                     {
-                        switch ((byte)(minFre & 0xC0))
+                        switch (minFre & 0xC0)
                         {
                             case 0x00:
                                 cur_region = "China 1";
@@ -634,7 +634,7 @@ namespace SReaderAPI
                     {
                         if (0xC0 == (maxFre & 0xC0))
                         {
-                            switch ((byte)(minFre & 0xC0))
+                            switch (minFre & 0xC0)
                             {
                                 case 0x00:
                                     cur_region = "US 3";
@@ -815,7 +815,7 @@ namespace SReaderAPI
         //射频频点数
         public static int getRegion(SReader.Region region)
         {
-            int number = (int)region;;
+            int number = (int)region;
             int fre = 0;
             switch(number) {
                 case 1:

@@ -669,16 +669,13 @@ namespace SReaderAPI
 				throw new ReaderCommException("当前读写器属于实时模式，不支持此命令");
 			}
 			int value = ReaderRegion.getRegion(region);
-			int minFre =0;
 			int maxFre = ReaderRegion.getRegionMaxFre(region);
-			minFre = ReaderRegion.getRegionMinFre(region);
-			int setData = maxFre | (int)value;
-			int setMin = minFre;
+			int minFre = ReaderRegion.getRegionMinFre(region);
 			Message m = new Message();
 			m.setu8(0xFF);
 			m.setu8(0x22);
-			m.setu8(setData);
-			m.setu8(setMin);//设置最低频
+			m.setu8(maxFre | value);
+			m.setu8(minFre);//设置最低频
 			SendTimeout(timeout, m);
 			int status = m.getu8at(3);
 			if (status != 0)
@@ -1188,7 +1185,7 @@ namespace SReaderAPI
 			RealTimeParam param = new RealTimeParam();
 
 			m.readIndex = 4;
-			param.ReadMode = (int)m.getu8();
+			param.ReadMode = m.getu8();
 			readmode = param.ReadMode;
 			if (readmode == 0)
 				return null;
@@ -1197,29 +1194,19 @@ namespace SReaderAPI
 			param.FilterTime = m.getu8();
 			param.Q = m.getu8();
 			param.Session = m.getu8();
-			int MaskBank = (int)m.getu8();
-			int MaskAdr = (int)m.getu16();
-			int MaskLen = (int)m.getu8();
+			int MaskBank = m.getu8();
+			int MaskAdr = m.getu16();
+			int MaskLen = m.getu8();
 			byte[] data = new byte[MaskLen];
 			m.getbytes(data, MaskLen);
 			m.readIndex += (32 - MaskLen);
 
 			Gen2.Select s = new Gen2.Select((Gen2.Bank)MaskBank, MaskAdr, MaskLen, data);
 			param.Filter = s;
-			param.AdrTid = (int)m.getu8();
-			param.LenTid = (int)m.getu8();
-			bool isTid = false; ;
-			bool isFilter = false; ;
-			if (MaskLen > 0)
-			{
-				isFilter = true;
-			}
-			if (param.LenTid > 0)
-			{
-				isTid = true;
-			}
-			param.IsFilter = isFilter;
-			param.IsTid = isTid;
+			param.AdrTid = m.getu8();
+			param.LenTid = m.getu8();
+			param.IsFilter = MaskLen > 0;
+			param.IsTid = param.LenTid > 0;
 			return param;
 		}
 		public override int[] GetPortReadPower()
@@ -1693,10 +1680,10 @@ namespace SReaderAPI
 					return;
 			}
 			Console.WriteLine("ant:"+antenna);
-			int len = (int)m.getu8();
+			int len = m.getu8();
 			byte[] epc = new byte[len];
 			m.getbytes(epc, len);
-			int rssi = (int)m.getu8();
+			int rssi = m.getu8();
 			TagData t = new TagData(ant, number, len, rssi, epc);
 			OnTagRead(t);
 		}
@@ -1797,12 +1784,12 @@ namespace SReaderAPI
 				
 			m.readIndex = 4;
 			int ant = antParse(m.getu8());
-			int number = (int)m.getu8();
-			int readMode = (int)m.getu8();
-			int len = (int)m.getu8();
+			int number = m.getu8();
+			int readMode = m.getu8();
+			int len = m.getu8();
 			byte[] epc = new byte[len];
 			m.getbytes(epc,len);
-			int rssi = (int)m.getu8();
+			int rssi = m.getu8();
 			if(value==0)
 			{
 				t.Ant=ant;
@@ -1888,11 +1875,10 @@ namespace SReaderAPI
 						OnReadException(new ReaderCodeException("读写器存储空间已满", status));
 						return;
 					}
-					int flag = (int)m.getu8at(6)&0x80;
+					int flag = m.getu8at(6)&0x80;
 					
 					if(flag==0)
 					{
-						t = null;
 						t = new TagData();
 						TagDataParse_mix(m,flag,t);
 					}
@@ -1935,11 +1921,10 @@ namespace SReaderAPI
 							OnReadException(new ReaderCodeException("读写器存储空间已满", status));
 							break;
 						}
-						int flag = (int)m.getu8at(6)&0x80;
+						int flag = m.getu8at(6)&0x80;
 						
 						if(flag==0)
 						{
-							t = null;
 							t = new TagData();
 							TagDataParse_mix(m,flag,t);
 						}
@@ -2133,7 +2118,7 @@ namespace SReaderAPI
 			Message m = new Message();
 			m.setu8(0xFF);
 			m.setu8(0x03);
-			m.setu8((int)writeData.wordLen);
+			m.setu8(writeData.wordLen);
 			if (epcData != null)
 			{
 				int wordLen = epcData.Length / 2;
@@ -2183,7 +2168,7 @@ namespace SReaderAPI
 			Message m = new Message();
 			m.setu8(0xFF);
 			m.setu8(0x04);
-			m.setu8((int)writeData.wordLen);
+			m.setu8(writeData.wordLen);
 			m.setu32(writeData.accessPassword);
 			m.setbytes(writeData.data);
 
@@ -2496,7 +2481,7 @@ namespace SReaderAPI
 			Array.Copy(data, offset, byteNew, 0, length);
 			bList.AddRange(byteNew);
 			byte[] receiveData = new byte[256];
-			this._serialPort.SendBytes(bList.ToArray().Length,bList.ToArray(),0);
+			this._serialPort.SendBytes(bList.Count,bList.ToArray(),0);
 			int recLen = this._serialPort.ReceiveBytes(256,receiveData,0);
 			if(recLen == 0)
 			{
@@ -2521,9 +2506,7 @@ namespace SReaderAPI
 		{
 			
 			System.IO.BinaryReader _stream = new System.IO.BinaryReader(new System.IO.FileStream(firmwarePath,System.IO.FileMode.Open, System.IO.FileAccess.Read));
-			System.IO.FileInfo max =new System.IO.FileInfo(firmwarePath);;
-			long size = max.Length;
-			uint CrcValue = 0;
+			long size = new System.IO.FileInfo(firmwarePath).Length;
 			
 
 			using (_stream)
@@ -2540,7 +2523,6 @@ namespace SReaderAPI
 					
 					throw new ArgumentException("升级失败");
 				}
-				CrcValue += (uint)Buffer.Length;
 				size -=Buffer.Length;
 			}
 			
