@@ -2505,15 +2505,15 @@ namespace SReaderAPI
 		public override void FirmWare_Update(string firmwarePath)
 		{
 			
-			System.IO.BinaryReader _stream = new System.IO.BinaryReader(new System.IO.FileStream(firmwarePath,System.IO.FileMode.Open, System.IO.FileAccess.Read));
+			System.IO.BinaryReader stream = new System.IO.BinaryReader(new System.IO.FileStream(firmwarePath,System.IO.FileMode.Open, System.IO.FileAccess.Read));
 			long size = new System.IO.FileInfo(firmwarePath).Length;
 			
 
-			using (_stream)
+			using (stream)
 			while (size> 0)
 			{
 				const int BufferSize =240;
-				byte[] Buffer = _stream.ReadBytes(BufferSize);
+				byte[] Buffer = stream.ReadBytes(BufferSize);
 				if (Buffer.Length == 0)
 				{
 					throw new ArgumentException("Firmware _stream too short.  Ran out of data before reaching declared length.");
